@@ -230,6 +230,7 @@ namespace ChallanTests
             Location = result[1];
             if (result[2].Length > 0) _cookie = result[2];
             ContentType = result[4];
+            File.WriteAllText("/tmp/last.html", result[3]);
             if (Status == 200 && ContentType.StartsWith("text/html"))
             {
                 Html = result[3];
@@ -273,7 +274,7 @@ namespace ChallanTests
         /// </summary>
         private static string Name(string field, string html)
         {
-            Match match = Regex.Match(html, "name=\"([^\"]*[$]" + Regex.Escape(field) + ")\"");
+            Match match = Regex.Match(html, "(?:name=\"|__doPostBack\\(&#39;)([^\"&]*[$]" + Regex.Escape(field) + ")(?:\"|&#39;)");
             return match.Success ? match.Groups[1].Value : field;
         }
 
@@ -326,7 +327,7 @@ namespace ChallanTests
         public List<string[]> Rows(string repeater = "rptrChallan")
         {
             return Regex.Matches(Html, "<tr>\\s*<td(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Cast<Match>()
-                .Where(row => row.Value.Contains(repeater))
+                .Where(row => row.Value.Contains(repeater) && !row.Value.Contains("<th"))
                 .Select(row => Regex.Matches(row.Value, "<td[^>]*>(.*?)</td>", RegexOptions.Singleline).Cast<Match>()
                     .Select(cell => WebUtility.HtmlDecode(Regex.Replace(cell.Groups[1].Value, "<[^>]*>", string.Empty)).Trim()).ToArray()).ToList();
         }
