@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Web;
 using Mono.Data.Sqlite;
 
@@ -85,16 +87,23 @@ namespace Jalsano.TDS.BusinessLayer
             using (SqliteCommand command = Command(connection, sql, args))
             using (SqliteDataReader reader = command.ExecuteReader())
             {
-                DataTable table = new DataTable();
-                for (int i = 0; i < reader.FieldCount; i++)
-                {
-                    table.Columns.Add(reader.GetName(i), typeof(object));
-                }
+                List<object[]> rows = new List<object[]>();
                 while (reader.Read())
                 {
                     object[] values = new object[reader.FieldCount];
                     reader.GetValues(values);
-                    table.Rows.Add(values);
+                    rows.Add(values);
+                }
+                // A column takes the type its values share, so that bound controls show it.
+                DataTable table = new DataTable();
+                for (int i = 0; i < reader.FieldCount; i++)
+                {
+                    List<Type> types = rows.Where(row => row[i] != DBNull.Value).Select(row => row[i].GetType()).Distinct().ToList();
+                    table.Columns.Add(reader.GetName(i), types.Count == 1 ? types[0] : typeof(object));
+                }
+                foreach (object[] row in rows)
+                {
+                    table.Rows.Add(row);
                 }
                 return table;
             }
