@@ -166,6 +166,12 @@ namespace ChallanTests
             Site.Runner.Grant(2024, grants);
         }
 
+        public Browser Grant(int year, params string[] grants)
+        {
+            Site.Runner.Grant(year, grants);
+            return this;
+        }
+
         public Browser Open(string form = "Form26", string quarter = "Quarter1")
         {
             _query = "Form=" + Uri.EscapeDataString(Site.Runner.Encrypt(form)) + "&Quarter=" + Uri.EscapeDataString(Site.Runner.Encrypt(quarter));
@@ -230,7 +236,6 @@ namespace ChallanTests
             Location = result[1];
             if (result[2].Length > 0) _cookie = result[2];
             ContentType = result[4];
-            File.WriteAllText("/tmp/last.html", result[3]);
             if (Status == 200 && ContentType.StartsWith("text/html"))
             {
                 Html = result[3];
