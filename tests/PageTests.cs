@@ -79,6 +79,7 @@ namespace ChallanTests
 
             Assert.Equal("1|2000|1", Browser.Sql("SELECT serial_no || '|' || CAST(income_tax AS INTEGER) || '|' || COUNT(*) FROM challan"));
             Assert.Equal("2000", page.Rows()[0][12]);
+            Assert.Equal("CHADETAILUPD:Challan Detail Changed, Serial No:1,Form Id:2,Quarter:1", Browser.Sql("SELECT code || ':' || remarks FROM data_audit"));
         }
 
         [Fact]
@@ -107,6 +108,7 @@ namespace ChallanTests
             page.Click("rptrChallan$ctl01$btnDelete");
 
             Assert.Equal("2", Browser.Sql("SELECT group_concat(serial_no) FROM challan"));
+            Assert.Equal("CHADEL:Challan Record Deleted. 1-1000-15/05/2024-0350218.Form Id:2,Quarter:1", Browser.Sql("SELECT code || ':' || remarks FROM data_audit"));
             Assert.Equal("Showing 1-1 of 1 [Page 1 of 1]", page.Text("lblGridStatus"));
 
             page.Click("rptrChallan$ctl01$btnDelete");

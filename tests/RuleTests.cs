@@ -36,6 +36,18 @@ namespace ChallanTests
         }
 
         [Fact]
+        public void TheAuditTrailRecordsASaveForTheCheckerAndOnlyMarksADeletion()
+        {
+            var page = SaveNew("", "AuditTrail", "Reporting_RAddr_ErrRep_CDP_Reconcile", "SBJK");
+            Assert.StartsWith("1|1|BR001^MUMA12345B^Head Office^Addition^", Browser.Sql("SELECT audit_type || '|' || trans_status || '|' || remarks FROM audit"));
+
+            page.Click("btnDelete");
+            Assert.Equal("1", Browser.Sql("SELECT COUNT(*) FROM challan"));
+            Assert.Equal("4", Browser.Sql("SELECT trans_status FROM audit ORDER BY audit_id DESC LIMIT 1"));
+            Assert.Equal("Delete", page.Rows().Single()[21]);
+        }
+
+        [Fact]
         public void DeleteIsRefusedForLockedQuartersAndForChallansLinkedWhereTheReturnIsFiled()
         {
             string challans = PageTests.Challans(1, 2, 1000, "2024-05-15");
