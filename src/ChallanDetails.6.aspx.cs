@@ -733,7 +733,7 @@ public partial class ChallanDetails : BasePage
     /// <returns></returns>
     private int GetChallanCount()
     {
-        // The last argument is false. The filter defaults match those passed to LoadChallanPaged,
+        // The checker flag and the filter defaults match those passed to LoadChallanPaged,
         // so counts and pages agree.
         return new ChallanFacade().GetChallansCount(SessionHelper.Current.SelectedBranchID, (int)_formType, (int)_quarter,
             hdnIsSearchActive.Value == "1" ? Common.ConvertToInt(ddlSrchNatureofPayment.SelectedValue) : -1,
@@ -746,7 +746,7 @@ public partial class ChallanDetails : BasePage
             hdnIsSearchActive.Value == "1" ? Common.ConvertToDouble(txtSrchEduCessTo.Text) : 0,
             hdnIsSearchActive.Value == "1" ? Common.ConvertToDateTime(txtSrchChallandateFrm.Text) : Common.DefaultDate,
             hdnIsSearchActive.Value == "1" ? Common.ConvertToDateTime(txtSrchChallandateTo.Text) : Common.DefaultDate,
-            false
+            hdnIsChecker.Value == "1"
             );
     }
 

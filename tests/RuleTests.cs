@@ -151,6 +151,20 @@ namespace ChallanTests
         }
 
         [Fact]
+        public void ACheckerPagesThroughWhatAwaitsApprovalOnly()
+        {
+            var page = new Browser(PageTests.ManyChallans(17) + "UPDATE users SET is_checker = 1;" +
+                "INSERT INTO audit (record_id, audit_date, audit_type, trans_status, user_id) SELECT challan_id, '2024-05-15', 1, 1, 2 FROM challan WHERE serial_no <= 12;",
+                PageTests.Form26).Open();
+            Assert.Equal("Showing 1-10 of 12 [Page 1 of 2]", page.Text("lblGridStatus"));
+
+            page.Click("btnNext");
+
+            Assert.Equal("Showing 11-12 of 12 [Page 2 of 2]", page.Text("lblGridStatus"));
+            Assert.Equal(new[] { "11", "12" }, page.Rows().Select(row => row[1]));
+        }
+
+        [Fact]
         public void PagingStopsAtTheEdges()
         {
             var page = new Browser("", PageTests.Form26).Open();

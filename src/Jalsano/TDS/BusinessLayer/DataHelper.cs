@@ -136,7 +136,7 @@ namespace Jalsano.TDS.BusinessLayer
         /// <summary>
         /// Dates are kept as yyyy-MM-dd text, so that they compare in order.
         /// </summary>
-        public static string ToText(DateTime date)
+        private static string ToText(DateTime date)
         {
             return date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
         }

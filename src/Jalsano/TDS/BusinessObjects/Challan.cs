@@ -111,7 +111,6 @@ namespace Jalsano.TDS.BusinessObjects
     public enum TransStatus
     {
         Pending = 1,
-        Approved = 2,
         Rejected = 3,
         TobeDeleted = 4,
         Deleted = 5
