@@ -4,6 +4,7 @@ using System.Data;
 using System.Linq;
 using Jalsano.Framework;
 using Jalsano.TDS.BusinessObjects;
+using Mono.Data.Sqlite;
 
 namespace Jalsano.TDS.BusinessLayer.Facade
 {
@@ -84,9 +85,13 @@ namespace Jalsano.TDS.BusinessLayer.Facade
         /// </summary>
         public DeductionAmount GetSelectedDeductionAmount(List<PartPayment> partPayments, int branchID, int formType, bool isSB)
         {
-            var rows = partPayments.Select(item => DataHelper.Query("SELECT p.income_tax, p.surcharge, p.education_cess, d.section_id, d.deductee_code FROM part_payment p" +
-                " JOIN deduction d ON d.deduction_id = p.deduction_id WHERE p.part_payment_id = @p0 AND p.deduction_id = @p1 AND d.branch_id = @p2 AND d.form_type = @p3",
-                item.PartPaymentID, item.DeductionID, branchID, formType)).SelectMany(table => table.Rows.Cast<DataRow>()).ToList();
+            List<DataRow> rows;
+            using (SqliteConnection connection = DataHelper.Open())
+            {
+                rows = partPayments.Select(item => DataHelper.Query(connection, "SELECT p.income_tax, p.surcharge, p.education_cess, d.section_id, d.deductee_code FROM part_payment p" +
+                    " JOIN deduction d ON d.deduction_id = p.deduction_id WHERE p.part_payment_id = @p0 AND p.deduction_id = @p1 AND d.branch_id = @p2 AND d.form_type = @p3",
+                    item.PartPaymentID, item.DeductionID, branchID, formType)).SelectMany(table => table.Rows.Cast<DataRow>()).ToList();
+            }
             var sections = rows.Select(row => Convert.ToString(row["section_id"])).Distinct().ToList();
             var codes = rows.Select(row => Convert.ToString(row["deductee_code"])).Distinct().ToList();
             return new DeductionAmount
