@@ -74,6 +74,8 @@ public partial class ChallanDetails : BasePage
         btnCheckAmountAvailable.Visible = false;
         txtChallanSerialNo.Text = string.Empty;
         lblAvalAmount.Text = string.Empty;
+        hdnChallanID.Value = "-1";
+        this.ViewState["serialno"] = null;
 
 
         // The Save button is enabled only if the user has Save access for this form's challan

@@ -61,6 +61,12 @@ namespace ChallanTests
             Assert.Equal("", page.Text("txtChallanSerialNo"));
             Assert.Equal("", page.Text("txtTotalAmount"));
             Assert.False(page.Has("btnCheckAmountAvailable"));
+
+            page.Click("btnSave", NewChallan);
+
+            Assert.Equal("1:1000,2:1500", Browser.Sql("SELECT group_concat(serial_no || ':' || CAST(income_tax AS INTEGER)) FROM (SELECT * FROM challan ORDER BY serial_no)"));
+            Assert.Equal(2, page.Rows().Count);
+            Assert.Equal("0", Browser.Sql("SELECT COUNT(*) FROM data_audit"));
         }
 
         [Fact]
