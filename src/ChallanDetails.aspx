@@ -90,15 +90,15 @@
                         <td>Mode of Payment</td>
                         <td><asp:DropDownList ID="cmbModeOfPayment" runat="server" onchange="EnableControls();" /></td>
                         <td>BSR Code</td>
-                        <td><asp:TextBox ID="txtBankCode" runat="server" MaxLength="7" onchange="SetBank();" /></td>
+                        <td><asp:TextBox ID="txtBankCode" runat="server" onchange="SetBank();" /></td>
                     </tr>
                     <tr>
                         <td><asp:Label ID="lblChallan" runat="server" Text="Challan No." /></td><td><asp:TextBox ID="txtBankChallanNo" runat="server" /></td>
-                        <td><asp:Label ID="lblChallanDate" runat="server" Text="Challan Date" /></td><td><asp:TextBox ID="dateeditPaidDate" runat="server" placeholder="dd/mm/yyyy" /></td>
+                        <td><asp:Label ID="lblChallanDate" runat="server" Text="Challan Date" /></td><td><asp:TextBox ID="dateeditPaidDate" runat="server" /></td>
                     </tr>
                     <tr>
                         <td>Cheque No.</td><td><asp:TextBox ID="txtChequeNumber" runat="server" /></td>
-                        <td>Cheque Date</td><td><asp:TextBox ID="dateeditChequeDate" runat="server" placeholder="dd/mm/yyyy" /></td>
+                        <td>Cheque Date</td><td><asp:TextBox ID="dateeditChequeDate" runat="server" /></td>
                     </tr>
                     <tr>
                         <td>Drawn On</td><td><asp:TextBox ID="txtDrawnOn" runat="server" /></td>

@@ -36,17 +36,8 @@ namespace Jalsano.Framework
         /// </summary>
         public static DateTime ConvertToDateTime(object value)
         {
-            if (value is DateTime)
-            {
-                return (DateTime)value;
-            }
             DateTime result;
-            string text = ConvertToString(value).Trim();
-            if (DateTime.TryParseExact(text, new[] { "dd/MM/yyyy", "d/M/yyyy" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out result))
-            {
-                return result;
-            }
-            return DateTime.TryParse(text, CultureInfo.CurrentCulture, DateTimeStyles.None, out result) ? result : DefaultDate;
+            return DateTime.TryParseExact(ConvertToString(value).Trim(), "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out result) ? result : DefaultDate;
         }
 
         public static string ConvertToString(object value)

@@ -79,8 +79,27 @@ namespace Jalsano.WebLicense
 
         public bool this[Access access]
         {
-            get { lock (_granted) return _granted.Contains(access); }
-            set { lock (_granted) { if (value) _granted.Add(access); else _granted.Remove(access); } }
+            get
+            {
+                lock (_granted)
+                {
+                    return _granted.Contains(access);
+                }
+            }
+            set
+            {
+                lock (_granted)
+                {
+                    if (value)
+                    {
+                        _granted.Add(access);
+                    }
+                    else
+                    {
+                        _granted.Remove(access);
+                    }
+                }
+            }
         }
     }
 }

@@ -13,11 +13,11 @@ namespace Jalsano.TDS.BusinessObjects
         {
             ChallanID = -1;
             IsNillChallan = "N";
-            BankChallanNumber = LastBankChallanNumber = ChequeNumber = ChequeDrawnOn = string.Empty;
-            TransferVoucherNumber = LastTransferVoucherNumber = TVReceiptNo = TransactionReferenceNumber = string.Empty;
+            BankChallanNumber = ChequeNumber = ChequeDrawnOn = string.Empty;
+            TransferVoucherNumber = TVReceiptNo = string.Empty;
             SectionName = BankBSRCode = CINStatus = string.Empty;
             IsLinked = "False";
-            ChallanPaidDate = LastChallanPaidDate = ChequeDate = DateOfDebit = Common.DefaultDate;
+            ChallanPaidDate = ChequeDate = Common.DefaultDate;
             ChallanAudit = new Audit();
         }
 

@@ -14,7 +14,7 @@ namespace Jalsano.TDS.BusinessLayer.Facade
             "SELECT c.*, IFNULL(s.section_name, '') AS section_name," +
             " (SELECT IFNULL(SUM(p.income_tax + p.surcharge + p.education_cess), 0) FROM deduction_link l JOIN part_payment p ON p.part_payment_id = l.part_payment_id WHERE l.challan_id = c.challan_id) AS total_ded," +
             " EXISTS (SELECT 1 FROM deduction_link l WHERE l.challan_id = c.challan_id) AS is_linked," +
-            " a.audit_date, a.audit_type, IFNULL(a.trans_status, 0) AS trans_status, a.user_id, a.remarks" +
+            " IFNULL(a.trans_status, 0) AS trans_status" +
             " FROM challan c LEFT JOIN tax_section s ON s.section_id = c.section_id" +
             " LEFT JOIN audit a ON a.audit_id = (SELECT MAX(audit_id) FROM audit WHERE record_id = c.challan_id)";
 
@@ -46,7 +46,7 @@ namespace Jalsano.TDS.BusinessLayer.Facade
         {
             DataTable rows = DataHelper.Query(ChallanColumns + ChallanFilter + " ORDER BY c.serial_no LIMIT @p14 OFFSET @p15", branchID, formType, quarter, sectionID, modeOfPayment,
                 incomeTaxFrom, incomeTaxTo, surchargeFrom, surchargeTo, educationCessFrom, educationCessTo, challanDateFrom, challanDateTo, isChecker,
-                pageSize, Math.Max(0, (pageIndex - 1) * pageSize));
+                pageSize, (pageIndex - 1) * pageSize);
             return rows.Rows.Cast<DataRow>().Select(ToChallan).ToList();
         }
 
@@ -103,10 +103,6 @@ namespace Jalsano.TDS.BusinessLayer.Facade
         /// </summary>
         public int SaveChallan(Challan challan, bool isChecker)
         {
-            if (!isChecker)
-            {
-                return SaveChallan(challan);
-            }
             using (SqliteConnection connection = DataHelper.Open())
             {
                 SaveAudit(connection, challan.ChallanAudit, challan.ChallanID);
@@ -238,9 +234,7 @@ namespace Jalsano.TDS.BusinessLayer.Facade
             return new Challan
             {
                 ChallanID = Convert.ToInt32(row["challan_id"]),
-                BranchID = Convert.ToInt32(row["branch_id"]),
                 FormType = (FormType)Convert.ToInt32(row["form_type"]),
-                Quarter = (Quarter)Convert.ToInt32(row["quarter"]),
                 ChallanSerialNo = Convert.ToInt32(row["serial_no"]),
                 SectionID = Convert.ToInt32(row["section_id"]),
                 SectionName = Convert.ToString(row["section_name"]),
@@ -252,7 +246,6 @@ namespace Jalsano.TDS.BusinessLayer.Facade
                 Others = Convert.ToDouble(row["others"]),
                 Fee = Convert.ToDouble(row["fee"]),
                 TotalChallanAmount = Convert.ToDouble(row["total_amount"]),
-                LastTotalChallanAmount = Convert.ToDouble(row["total_amount"]),
                 TotalDedAmount = Convert.ToDouble(row["total_ded"]),
                 MinorHead = Convert.ToInt32(row["minor_head"]),
                 ModeOfPayment = (ModeOfPayment)Convert.ToInt32(row["mode_of_payment"]),
@@ -266,17 +259,11 @@ namespace Jalsano.TDS.BusinessLayer.Facade
                 BankID = bankID,
                 BankBSRCode = bankID > 0 ? bankID.ToString("0000000") : string.Empty,
                 IsCompany = Convert.ToInt32(row["is_company"]) == 1,
-                IsNillChallan = Convert.ToString(row["is_nill_challan"]),
                 IsLinked = Convert.ToInt32(row["is_linked"]) == 1 ? "True" : "False",
                 CINStatus = Convert.ToString(row["cin_status"]),
                 ChallanAudit = new Audit
                 {
-                    AuditDate = DataHelper.ToDate(row["audit_date"]),
-                    AuditType = (AuditType)Common.ConvertToInt(row["audit_type"]),
-                    TransStatus = Convert.ToInt32(row["trans_status"]),
-                    RecordID = Convert.ToInt32(row["challan_id"]),
-                    UserID = Common.ConvertToInt(row["user_id"]),
-                    AuditRemarks = Common.ConvertToString(row["remarks"])
+                    TransStatus = Convert.ToInt32(row["trans_status"])
                 }
             };
         }

@@ -41,7 +41,7 @@ namespace Jalsano.TDS.BusinessLayer.Facade
                 taxDeductedFrom, taxDeductedTo);
             return DataHelper.Query("SELECT p.*, d.serial_no, d.deductee_name, d.quarter, d.section_id, IFNULL(s.section_name, '') AS section_name" + UnlinkedFrom + UnlinkedOrder(order) +
                 " LIMIT @p10 OFFSET @p11", branchID, formType, sectionID, deducteeName, quarter, deductedFrom, deductedTo, deducteeCode, taxDeductedFrom, taxDeductedTo,
-                pageSize, Math.Max(0, (pageIndex - 1) * pageSize)).Rows.Cast<DataRow>().Select(row => new BaseDeduction
+                pageSize, (pageIndex - 1) * pageSize).Rows.Cast<DataRow>().Select(row => new BaseDeduction
                 {
                     DeductionID = Convert.ToInt32(row["deduction_id"]),
                     PartPaymentID = Convert.ToInt32(row["part_payment_id"]),
@@ -134,9 +134,7 @@ namespace Jalsano.TDS.BusinessLayer.Facade
 
         public int UpdateParkedAmount(int branchID, string formType, string forPeriod, double parkedAmount, string accountNo)
         {
-            int updated = DataHelper.Execute("UPDATE master_parking SET parked_amount = @p3, account_no = @p4 WHERE branch_id = @p0 AND form_type = @p1 AND for_period = @p2",
-                branchID, formType, forPeriod, parkedAmount, accountNo);
-            return updated > 0 ? updated : DataHelper.Execute("INSERT INTO master_parking (branch_id, form_type, for_period, parked_amount, account_no) VALUES (@p0, @p1, @p2, @p3, @p4)",
+            return DataHelper.Execute("UPDATE master_parking SET parked_amount = @p3, account_no = @p4 WHERE branch_id = @p0 AND form_type = @p1 AND for_period = @p2",
                 branchID, formType, forPeriod, parkedAmount, accountNo);
         }
 
