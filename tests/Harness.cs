@@ -236,14 +236,10 @@ namespace ChallanTests
             Location = result[1];
             if (result[2].Length > 0) _cookie = result[2];
             ContentType = result[4];
+            Html = result[3];
             if (Status == 200 && ContentType.StartsWith("text/html"))
             {
-                Html = result[3];
                 ReadForm();
-            }
-            else
-            {
-                Html = result[3];
             }
             return this;
         }
@@ -299,15 +295,18 @@ namespace ChallanTests
         /// </summary>
         public string[] Options(string id)
         {
-            Match select = Regex.Match(Html, "<select [^>]*id=\"[^\"]*_" + Regex.Escape(id) + "\"[^>]*>(.*?)</select>", RegexOptions.Singleline);
-            return Regex.Matches(select.Groups[1].Value, "<option[^>]*>([^<]*)</option>").Cast<Match>().Select(m => WebUtility.HtmlDecode(m.Groups[1].Value)).ToArray();
+            return Regex.Matches(SelectOptions(id), "<option[^>]*>([^<]*)</option>").Cast<Match>().Select(m => WebUtility.HtmlDecode(m.Groups[1].Value)).ToArray();
         }
 
         public string Selected(string id)
         {
-            Match select = Regex.Match(Html, "<select [^>]*id=\"[^\"]*_" + Regex.Escape(id) + "\"[^>]*>(.*?)</select>", RegexOptions.Singleline);
-            Match option = Regex.Match(select.Groups[1].Value, "<option selected=\"selected\"[^>]*>([^<]*)</option>");
+            Match option = Regex.Match(SelectOptions(id), "<option selected=\"selected\"[^>]*>([^<]*)</option>");
             return option.Success ? WebUtility.HtmlDecode(option.Groups[1].Value) : null;
+        }
+
+        private string SelectOptions(string id)
+        {
+            return Regex.Match(Html, "<select [^>]*id=\"[^\"]*_" + Regex.Escape(id) + "\"[^>]*>(.*?)</select>", RegexOptions.Singleline).Groups[1].Value;
         }
 
         public bool IsEnabled(string id)

@@ -37,10 +37,8 @@ namespace Jalsano.TDS.BusinessLayer.Facade
         public List<BaseDeduction> GetUnlinkedDeductions(int branchID, int formType, int sectionID, string deducteeName, int quarter, DateTime deductedFrom, DateTime deductedTo,
             int deducteeCode, int pageIndex, int pageSize, bool isSuperAdmin, bool isAuditTrial, double taxDeductedFrom, double taxDeductedTo, int order)
         {
-            int recordCount = GetUnLinkedDeductionsCount(branchID, formType, sectionID, deducteeName, quarter, deductedFrom, deductedTo, deducteeCode, isSuperAdmin, isAuditTrial,
-                taxDeductedFrom, taxDeductedTo);
-            return DataHelper.Query("SELECT p.*, d.serial_no, d.deductee_name, d.quarter, d.section_id, IFNULL(s.section_name, '') AS section_name" + UnlinkedFrom + UnlinkedOrder(order) +
-                " LIMIT @p10 OFFSET @p11", branchID, formType, sectionID, deducteeName, quarter, deductedFrom, deductedTo, deducteeCode, taxDeductedFrom, taxDeductedTo,
+            return DataHelper.Query("SELECT p.*, d.serial_no, d.deductee_name, d.quarter, d.section_id, IFNULL(s.section_name, '') AS section_name, COUNT(*) OVER () AS record_count" +
+                UnlinkedFrom + UnlinkedOrder(order) + " LIMIT @p10 OFFSET @p11", branchID, formType, sectionID, deducteeName, quarter, deductedFrom, deductedTo, deducteeCode, taxDeductedFrom, taxDeductedTo,
                 pageSize, (pageIndex - 1) * pageSize).Rows.Cast<DataRow>().Select(row => new BaseDeduction
                 {
                     DeductionID = Convert.ToInt32(row["deduction_id"]),
@@ -55,7 +53,7 @@ namespace Jalsano.TDS.BusinessLayer.Facade
                     EducationCess = Convert.ToDouble(row["education_cess"]),
                     TaxDeducted = Convert.ToDouble(row["income_tax"]) + Convert.ToDouble(row["surcharge"]) + Convert.ToDouble(row["education_cess"]),
                     DeductedDate = DataHelper.ToDate(row["deducted_date"]),
-                    RecordCount = recordCount
+                    RecordCount = Convert.ToInt32(row["record_count"])
                 }).ToList();
         }
 
