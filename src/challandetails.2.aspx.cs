@@ -43,7 +43,7 @@ public partial class ChallanDetails : BasePage
         // the rows agree.
         LoadChallanPaged(Common.ConvertToInt(selectedPageIndex.Value),
                         Common.ConvertToInt(selectedPageSize.Value),
-                         hdnIsSearchActive.Value == "-1" ? -1 : Common.ConvertToInt(ddlSrchNatureofPayment.SelectedValue),
+                         hdnIsSearchActive.Value == "1" ? Common.ConvertToInt(ddlSrchNatureofPayment.SelectedValue) : -1,
                          hdnIsSearchActive.Value == "1" ? Common.ConvertToInt(ddlSrchModeofPayment.SelectedValue) : -1,
                 hdnIsSearchActive.Value == "1" ? Common.ConvertToDouble(txtSrchITAmtFrm.Text) : 0.0,
                 hdnIsSearchActive.Value == "1" ? Common.ConvertToDouble(txtSrchITAmtTo.Text) : 0.0,
@@ -79,7 +79,8 @@ public partial class ChallanDetails : BasePage
 
 
         // The Save button is enabled only if the user has Save access for this form's challan
-        // screen. Any other form type leaves the button in its earlier state.
+        // screen and the first load's checks left it enabled. Any other form type leaves the
+        // button in its earlier state, as far as those checks allow.
         if (formType == "Form24")
         {
             btnSave.Enabled = CheckAccessForControl("F24QCha", "Save");
@@ -96,6 +97,7 @@ public partial class ChallanDetails : BasePage
         {
             btnSave.Enabled = CheckAccessForControl("F27EQCha", "Save");
         }
+        btnSave.Enabled &= (bool)ViewState["Save"];
         txtTotalAmount.Text = "";
 
     }
@@ -306,7 +308,7 @@ public partial class ChallanDetails : BasePage
                     details = objCompanyBranch.Code + "^" + SessionHelper.Current.TAN + "^" + objCompanyBranch.ParentBranchName + "^"
                               + ((objChallan.ChallanID != -1) ? "Modification" : "Addition") + "^" + objAudit.AuditDate.ToString("dd/MM/yyyy") + "^"
                               + SessionHelper.Current.AuthenticationService.AuthenticatedUser.UserName + "^" +
-                              ((objChallan.ChallanID != -1) ? objChallan.ChallanSerialNo.ToString() : serialNo.ToString()) + "^" + (int)objChallan.FormType + "^"
+                              ((objChallan.ChallanID != -1) ? objChallanPrev.ChallanSerialNo.ToString() : serialNo.ToString()) + "^" + (int)objChallan.FormType + "^"
                               + ((objChallanPrev != null) ? objChallanPrev.SectionName : objChallan.SectionName) + "^" + objChallan.SectionName + "^"
                               + ((objChallanPrev != null) ? objChallanPrev.IncomeTax : objChallan.IncomeTax) + "^" + objChallan.IncomeTax + "^"
                               + ((objChallanPrev != null) ? objChallanPrev.Surcharge : objChallan.Surcharge) + "^" + objChallan.Surcharge + "^"
@@ -324,7 +326,7 @@ public partial class ChallanDetails : BasePage
                 // When there are no selected deductions, only the challan is saved. Otherwise it
                 // is saved together with its deduction links, and that happens only in "Create"
                 // mode.
-                if (Session["SelectedItems"] == null)
+                if (GetCheckedDeductions() == null)
                 {
                     //save challan//////////
                     result = new ChallanFacade().SaveChallan(objChallan);
@@ -338,7 +340,7 @@ public partial class ChallanDetails : BasePage
                                 new DeductorFacade().SaveDataAudit("CHADETAILUPD", SessionHelper.Current.AuthenticationService.AuthenticatedUser.UserID, "Challan Detail Changed, Serial No:" + this.ViewState["serialno"].ToString() + ",Form Id:" + (int)_formType + ",Quarter:" + (int)_quarter, SessionHelper.Current.SelectedBranchID);
                         }
                     }
-                    BasePage.ShowAlertMessage("Record Saved Sucessfully");
+                    BasePage.ShowAlertMessage(result > 0 ? "Record Saved Sucessfully" : "Updating/Saving failed");
                 }
                 else
                 {
@@ -407,7 +409,7 @@ public partial class ChallanDetails : BasePage
                 }
                 LoadChallanPaged(Common.ConvertToInt(selectedPageIndex.Value),
                                         Common.ConvertToInt(selectedPageSize.Value),
-                                         hdnIsSearchActive.Value == "-1" ? -1 : Common.ConvertToInt(ddlSrchNatureofPayment.SelectedValue),
+                                         hdnIsSearchActive.Value == "1" ? Common.ConvertToInt(ddlSrchNatureofPayment.SelectedValue) : -1,
                                          hdnIsSearchActive.Value == "1" ? Common.ConvertToInt(ddlSrchModeofPayment.SelectedValue) : -1,
                                 hdnIsSearchActive.Value == "1" ? Common.ConvertToDouble(txtSrchITAmtFrm.Text) : 0.0,
                                 hdnIsSearchActive.Value == "1" ? Common.ConvertToDouble(txtSrchITAmtTo.Text) : 0.0,
@@ -471,8 +473,8 @@ public partial class ChallanDetails : BasePage
             selectedPopupPageIndex.Value = "1";
             hdnChallanSectionID.Value = "-1";
             List<PartPayment> objPartPaymentCol = new List<PartPayment>();
-            // An empty list is stored, not null, so btnSave_Click takes the linking path instead
-            // of saving the challan alone.
+            // An empty list is stored, not null, so that the selection can be added to it; while it
+            // stays empty, btnSave_Click saves the challan alone.
             Session["SelectedItems"] = objPartPaymentCol;
 
 

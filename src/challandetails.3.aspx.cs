@@ -258,10 +258,10 @@ public partial class ChallanDetails : BasePage, System.Web.SessionState.IRequire
         #region "Storing Parameters for Delete in Log File"
         // These values are kept for the delete log written after a successful deletion. They must
         // be set before DeleteChallan removes the record.
-        ViewState["serialno"] = challanDetail.ChallanSerialNo;
-        ViewState["itamt"] = challanDetail.IncomeTax;
-        ViewState["challandate"] = challanDetail.ChallanPaidDate.ToString("dd/MM/yyyy");
-        ViewState["bsrcode"] = challanDetail.BankBSRCode;
+        ViewState["serialno"] = challanDetail?.ChallanSerialNo;
+        ViewState["itamt"] = challanDetail?.IncomeTax;
+        ViewState["challandate"] = challanDetail?.ChallanPaidDate.ToString("dd/MM/yyyy");
+        ViewState["bsrcode"] = challanDetail?.BankBSRCode;
         #endregion
 
         WriteToFile("challanDetail = " + challanDetail);
@@ -303,9 +303,8 @@ public partial class ChallanDetails : BasePage, System.Web.SessionState.IRequire
             WriteToFile("LoadChallanDetail() = Step 2");
             cmbNatureOfPayment.SelectedIndex = cmbNatureOfPayment.Items.IndexOf(cmbNatureOfPayment.Items.FindByValue(challanDetail.SectionID.ToString()));
             WriteToFile("LoadChallanDetail() = Step 3");
-            // A section ID missing from the list gets an item added only for 23 and 24. The lookup
-            // below needs the value to be in the list, so any other missing ID leaves FindByValue
-            // with nothing to find.
+            // A section ID missing from the list gets an item added only for 23 and 24. Any other
+            // missing ID leaves the list on its first item.
             if (cmbNatureOfPayment.Items.IndexOf(cmbNatureOfPayment.Items.FindByValue(challanDetail.SectionID.ToString())) == -1)
             {
                 WriteToFile("LoadChallanDetail() = Step 3a");
@@ -322,7 +321,7 @@ public partial class ChallanDetails : BasePage, System.Web.SessionState.IRequire
             }
             #region Bug#31614 - Implemented 4i Payment for Plant & Machinery Sec 194-I
             WriteToFile("LoadChallanDetail() = Step 4");
-            cmbNatureOfPayment.SelectedValue = cmbNatureOfPayment.Items.FindByValue(challanDetail.SectionID.ToString()).Value;
+            cmbNatureOfPayment.SelectedIndex = cmbNatureOfPayment.Items.IndexOf(cmbNatureOfPayment.Items.FindByValue(challanDetail.SectionID.ToString()));
             // The hidden section ID is reset from the dropdown so both hold the same value after
             // the 4IA/4IB items are added.
             hdnSectionID.Value = cmbNatureOfPayment.SelectedValue;
@@ -361,12 +360,13 @@ public partial class ChallanDetails : BasePage, System.Web.SessionState.IRequire
             {
                 hdnTransStatus.Value = challanDetail.ChallanAudit.TransStatus.ToString();
 
-                // Deduction linking is allowed only for audit status 0 or 2. Any other status
-                // disables it, and status 4 turns the approve button into Delete.
+                // Deduction linking is allowed only for audit status 0 or 2, as far as the first
+                // load's checks allow it. Any other status disables it, and status 4 turns the
+                // approve button into Delete.
                 if (Jalsano.Framework.Common.ConvertToInt(hdnTransStatus.Value) == 2 || Jalsano.Framework.Common.ConvertToInt(hdnTransStatus.Value) == 0)
                 {
-                    btnFromDeduction.Enabled = true;
-                    btnLinkDeduction.Enabled = true;
+                    btnFromDeduction.Enabled = (bool)ViewState["FromDed"];
+                    btnLinkDeduction.Enabled = (bool)ViewState["LinkDed"];
                 }
                 else
                 {
@@ -480,8 +480,8 @@ public partial class ChallanDetails : BasePage, System.Web.SessionState.IRequire
                     details = branchDetails.Code + "^" + SessionHelper.Current.TAN + "^" + branchDetails.ParentBranchName + "^" + "Deletion" + "^" + saveAudit.AuditDate.ToString("dd/MM/yyyy") + "^" +
                                 SessionHelper.Current.AuthenticationService.AuthenticatedUser.UserName + "^" +
                                 (challanInfo.ChallanID != -1 ? challanInfo.ChallanSerialNo.ToString() : "") + "^" +
-                                challan.BranchID + "^" + (int)challan.FormType + "^" + (int)challan.Quarter + "^" + challan.TotalChallanAmount + "^" + challan.SectionID + "^" + challan.BankChallanNumber + "^" +
-                                challan.ChallanPaidDate.ToString("dd/MM/yyyy") + "^" + challan.TransferVoucherNumber + "^" + ((saveAudit.TransStatus == (int)TransStatus.Deleted) ? "Deleted" : "ToBeDeleted");
+                                challan?.BranchID + "^" + (int?)challan?.FormType + "^" + (int?)challan?.Quarter + "^" + challan?.TotalChallanAmount + "^" + challan?.SectionID + "^" + challan?.BankChallanNumber + "^" +
+                                challan?.ChallanPaidDate.ToString("dd/MM/yyyy") + "^" + challan?.TransferVoucherNumber + "^" + ((saveAudit.TransStatus == (int)TransStatus.Deleted) ? "Deleted" : "ToBeDeleted");
                     saveAudit.AuditRemarks = details;
                 }
                 #endregion

@@ -620,11 +620,11 @@ public partial class ChallanDetails : BasePage
             // number, clamped to the last page.
             this.selectedPopupPageSize.Value = Convert.ToString(cmbPopUpGoTo.Text);
             int tempPageSize = Convert.ToInt32(this.selectedPopupPageSize.Value);
-            int lastPageIndex = Convert.ToInt32(hdnlastPageIndexPopUp.Value);
+            int recordCount = GetUnlinkedDeductionCount((cmbUnLinkDeductionSection.SelectedIndex > -1) ? Convert.ToInt32(cmbUnLinkDeductionSection.SelectedItem.Value) : -1);
+            int lastPageIndex = ((recordCount - (recordCount % tempPageSize)) / tempPageSize) + ((recordCount % tempPageSize) > 0 ? 1 : 0);
 
             int tempSelectedPageIndex;
-            // The last page index was worked out from the previous page size, so the clamp uses
-            // the old count of pages.
+            // The last page index is worked out again for the new page size.
             if (gotoPopupPageIndex > lastPageIndex)//if go to page index greater than last page index hence reindex to last page
                 tempSelectedPageIndex = gotoPopupPageIndex = lastPageIndex;
             else

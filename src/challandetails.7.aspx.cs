@@ -108,7 +108,7 @@ public partial class ChallanDetails : BasePage
             else
             {
                 TextImportFacade _challanFacade = new TextImportFacade();
-                if (_challanFacade.SaveChallaninSqlBranchWise(Common.ConvertToInt(ddlMonth.SelectedValue), Common.ConvertToInt(SessionHelper.Current.FinYear), Common.ConvertToInt(SessionHelper.Current.SelectedBranchID), "27Q"))
+                if (_challanFacade.SaveChallaninSqlBranchWise(Common.ConvertToInt(ddlMonth.SelectedValue), Common.ConvertToInt(SessionHelper.Current.FinYear), Common.ConvertToInt(SessionHelper.Current.SelectedBranchID), lblFormType.Text))
                 {
                     BasePage.ShowAlertMessage("Challan Created Sucessfully for Matched Records");
                     txtAccountNo.Text = "";
@@ -221,7 +221,7 @@ public partial class ChallanDetails : BasePage
                                 }
                             default:
                                 {
-                                    if ((result.Substring(0, 13).Equals("VALIDCHALLAN^")) || (result.Substring(0, 13).Equals("INVALIDAMOUNT")))
+                                    if ((result.StartsWith("VALIDCHALLAN^")) || (result.StartsWith("INVALIDAMOUNT^")))
                                     {
                                         if (result.Substring(0, result.IndexOf('^')).Equals("INVALIDAMOUNT"))
                                         {
@@ -309,8 +309,8 @@ public partial class ChallanDetails : BasePage
             lblVerMinorCode.Text = arr[6];
             lblVerMinorCodeDesc.Text = ((arr[6] == "200") ? "TDS/TCS Payable by Taxpayer" : "TDS/TCS Regular Assessment (Raised by I.T. Deptt.)");
             List<TaxSections> sections = new TaxSectionFacade().GetTaxSections();
-            lblVerSection.Text = sections[sections.FindIndex(item => item.TaxName == arr[7])].SectionName;
-            lblVerSectionName.Text = sections[sections.FindIndex(item => item.TaxName == arr[7])].Description;
+            lblVerSection.Text = sections.Find(item => item.TaxName == arr[7])?.SectionName;
+            lblVerSectionName.Text = sections.Find(item => item.TaxName == arr[7])?.Description;
         }
         else
         {
@@ -511,7 +511,7 @@ public partial class ChallanDetails : BasePage
                                         ? "Amount available to link : NIL"
                                         : ((remainingAmount > 0) ? "Amount available to link :" + remainingAmount : "Challan Paid less by " + Math.Abs(remainingAmount)));
                 lblAvalAmount.ForeColor =
-                    (objChallanView.TotalChallanAmount - objChallanView.TotalDedAmount > 0) ? Color.Blue : Color.Brown;
+                    (remainingAmount > 0) ? Color.Blue : Color.Brown;
             }
         }
     }

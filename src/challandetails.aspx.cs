@@ -45,15 +45,15 @@ public partial class ChallanDetails : BasePage
         // rights checks compare against it; _formType holds the enum value.
         formType = Decrypt_Query_String_Master(Request.QueryString["Form"]);
         String strQuarter = Decrypt_Query_String_Master(Request.QueryString["Quarter"]);
-        // Buttons are turned back on at the start of every request so that only the checks further
-        // down decide whether they end up disabled.
+        // Buttons are turned back to the state the first load's checks left them in at the start of
+        // every postback, so that a challan's status disables them for that challan only.
         if (btnFromDeduction.Enabled == false)
         {
-            btnFromDeduction.Enabled = true;
+            btnFromDeduction.Enabled = (bool)ViewState["FromDed"];
         }
         if (btnLinkDeduction.Enabled == false)
         {
-            btnLinkDeduction.Enabled = true;
+            btnLinkDeduction.Enabled = (bool)ViewState["LinkDed"];
         }
 
         // Both the form and the quarter must decrypt to a value, or the user is sent home.
@@ -287,32 +287,35 @@ public partial class ChallanDetails : BasePage
 
             #endregion
 
-            // These rights checks run after the filing and lock checks, so the final Enabled state
-            // of Save, From Deduction and Link Deduction comes from them.
+            // These rights checks run after the filing and lock checks, and can only disable Save,
+            // From Deduction and Link Deduction further.
             if (formType == "Form24")
             {
-                btnSave.Enabled = this.CheckAccessForControl("F24QCha", "Save");
-                btnFromDeduction.Enabled = this.CheckAccessForControl("F24QCha", "FromDed");
-                btnLinkDeduction.Enabled = this.CheckAccessForControl("F24QCha", "LinkDed");
+                btnSave.Enabled &= this.CheckAccessForControl("F24QCha", "Save");
+                btnFromDeduction.Enabled &= this.CheckAccessForControl("F24QCha", "FromDed");
+                btnLinkDeduction.Enabled &= this.CheckAccessForControl("F24QCha", "LinkDed");
             }
             else if (formType == "Form26")
             {
-                btnSave.Enabled = this.CheckAccessForControl("F26QCha", "Save");
-                btnFromDeduction.Enabled = this.CheckAccessForControl("F26QCha", "FromDed");
-                btnLinkDeduction.Enabled = this.CheckAccessForControl("F26QCha", "LinkDed");
+                btnSave.Enabled &= this.CheckAccessForControl("F26QCha", "Save");
+                btnFromDeduction.Enabled &= this.CheckAccessForControl("F26QCha", "FromDed");
+                btnLinkDeduction.Enabled &= this.CheckAccessForControl("F26QCha", "LinkDed");
             }
             else if (formType == "Form27")
             {
-                btnSave.Enabled = this.CheckAccessForControl("F27QCha", "Save");
-                btnFromDeduction.Enabled = this.CheckAccessForControl("F27QCha", "FromDed");
-                btnLinkDeduction.Enabled = this.CheckAccessForControl("F27QCha", "LinkDed");
+                btnSave.Enabled &= this.CheckAccessForControl("F27QCha", "Save");
+                btnFromDeduction.Enabled &= this.CheckAccessForControl("F27QCha", "FromDed");
+                btnLinkDeduction.Enabled &= this.CheckAccessForControl("F27QCha", "LinkDed");
             }
             else if (formType == "Form27E")
             {
-                btnSave.Enabled = this.CheckAccessForControl("F27EQCha", "Save");
-                btnFromDeduction.Enabled = this.CheckAccessForControl("F27EQCha", "FromDed");
-                btnLinkDeduction.Enabled = this.CheckAccessForControl("F27EQCha", "LinkDed");
+                btnSave.Enabled &= this.CheckAccessForControl("F27EQCha", "Save");
+                btnFromDeduction.Enabled &= this.CheckAccessForControl("F27EQCha", "FromDed");
+                btnLinkDeduction.Enabled &= this.CheckAccessForControl("F27EQCha", "LinkDed");
             }
+            ViewState["Save"] = btnSave.Enabled;
+            ViewState["FromDed"] = btnFromDeduction.Enabled;
+            ViewState["LinkDed"] = btnLinkDeduction.Enabled;
 
             #endregion
 

@@ -56,6 +56,10 @@ namespace ChallanTests
             Assert.True(page.Alerted("Record Saved Sucessfully"));
             Assert.Equal("1:1,2", Browser.Sql("SELECT c.serial_no || ':' || group_concat(l.part_payment_id) FROM challan c JOIN deduction_link l ON l.challan_id = c.challan_id"));
             Assert.Equal("Yes", page.Rows().Single()[19]);
+
+            page.Click("btnFromDeduction").Click("btnDeductionLink").Click("btnSave", PageTests.NewChallan);
+            Assert.True(page.Alerted("Record Saved Sucessfully"));
+            Assert.Equal("2", Browser.Sql("SELECT COUNT(*) FROM challan"));
         }
 
         [Fact]

@@ -46,6 +46,11 @@ namespace ChallanTests
             Assert.Equal("ChallanTotal : Rs. 1000", page.Text("lblChallanTotal"));
             Assert.Equal("Note:Data can only be viewed. Quarter has locked in Bulk challan ", page.Text("lblBulk"));
             Assert.Contains("Form26Q -&gt; Quarter1 -&gt; Challan Details", page.Html);
+            foreach (string button in new[] { "", "btnNew", "btnEdit" })
+            {
+                if (button.Length > 0) page.Click(button);
+                Assert.False(page.IsEnabled("btnSave") || page.IsEnabled("btnFromDeduction") || page.IsEnabled("btnLinkDeduction"), button);
+            }
         }
 
         [Fact]
@@ -86,6 +91,12 @@ namespace ChallanTests
             Assert.Equal("1|2000|1", Browser.Sql("SELECT serial_no || '|' || CAST(income_tax AS INTEGER) || '|' || COUNT(*) FROM challan"));
             Assert.Equal("2000", page.Rows()[0][12]);
             Assert.Equal("CHADETAILUPD:Challan Detail Changed, Serial No:1,Form Id:2,Quarter:1", Browser.Sql("SELECT code || ':' || remarks FROM data_audit"));
+
+            page.Click("btnEdit");
+            Browser.Sql("DELETE FROM challan");
+            page.Click("btnSave");
+            Assert.True(page.Alerted("Updating/Saving failed"));
+            Assert.Equal("0", Browser.Sql("SELECT COUNT(*) FROM challan"));
         }
 
         [Fact]
@@ -103,6 +114,10 @@ namespace ChallanTests
             Assert.Equal("200", page.Text("txtBankChallanNo"));
             Assert.Equal("01/06/2024", page.Text("dateeditPaidDate"));
             Assert.Equal("0350218", page.Text("txtBankCode"));
+
+            page = new Browser(Challans(1, 9, 400, "2016-05-15") + "UPDATE users SET fin_year = 2016;").Grant(2016, Form26).Open().Click("btnEdit");
+            Assert.Equal(200, page.Status);
+            Assert.Equal("400", page.Text("txtIncomeTax"));
         }
 
         [Fact]

@@ -41,7 +41,7 @@ namespace ChallanTests
         {
             var page = new Browser("INSERT INTO master_parking VALUES (1, '24Q', '52024', 9000, 250, 'AC-1');" +
                 "INSERT INTO text_import (branch_id, form_type, fin_year, month, section_id, deductee_name, amount_paid, tds_amount, is_matched)" +
-                " VALUES (1, 3, 2024, 5, 10, 'Overseas Co', 10000, 1000, 1), (1, 3, 2024, 5, 10, 'Overseas Two', 5000, 500, 1);", "Form24Q", "Exception", "ChallanPayment").Open("Form24");
+                " VALUES (1, 1, 2024, 5, 1, 'Payee One', 10000, 1000, 1), (1, 1, 2024, 5, 1, 'Payee Two', 5000, 500, 1);", "Form24Q", "Exception", "ChallanPayment").Open("Form24");
             page.Click("btnException");
 
             page.Click("btnGetParked", "ddlMonth", "5");
@@ -55,7 +55,7 @@ namespace ChallanTests
 
             page.PostBack("MakePayment");
             Assert.True(page.Alerted("Challan Created Sucessfully for Matched Records"));
-            Assert.Equal("3|1|1|1500", Browser.Sql("SELECT form_type || '|' || quarter || '|' || is_auto_generated || '|' || CAST(total_amount AS INTEGER) FROM challan"));
+            Assert.Equal("1|1|1|1500", Browser.Sql("SELECT form_type || '|' || quarter || '|' || is_auto_generated || '|' || CAST(total_amount AS INTEGER) FROM challan"));
         }
 
         [Fact]

@@ -40,11 +40,18 @@ namespace ChallanTests
         {
             var page = SaveNew("", "AuditTrail", "Reporting_RAddr_ErrRep_CDP_Reconcile", "SBJK");
             Assert.StartsWith("1|1|BR001^MUMA12345B^Head Office^Addition^", Browser.Sql("SELECT audit_type || '|' || trans_status || '|' || remarks FROM audit"));
+            page.Click("btnEdit").Click("btnSave", "txtIncomeTax", "2000", "txtTotalAmount", "2000");
+            Assert.Equal("Modification^1", string.Join("^", Browser.Sql("SELECT remarks FROM audit ORDER BY audit_id DESC LIMIT 1").Split('^').Where((field, i) => i == 3 || i == 6)));
 
             page.Click("btnDelete");
             Assert.Equal("1", Browser.Sql("SELECT COUNT(*) FROM challan"));
             Assert.Equal("4", Browser.Sql("SELECT trans_status FROM audit ORDER BY audit_id DESC LIMIT 1"));
             Assert.Equal("Delete", page.Rows().Single()[21]);
+
+            Browser.Sql("DELETE FROM challan");
+            page.Click("btnDelete");
+            Assert.Equal(200, page.Status);
+            Assert.Empty(page.Rows());
         }
 
         [Fact]
@@ -69,6 +76,7 @@ namespace ChallanTests
             Assert.Equal("Note:Regular/Correction return filed.Data can only be viewed", page.Text("lblNote"));
             Assert.False(page.IsEnabled("btnNew"));
             Assert.False(page.IsEnabled("btnDelete"));
+            Assert.False(page.IsEnabled("btnSave"));
             Assert.Equal("Y", page.Text("hdnIsEReturnGenerated"));
         }
 

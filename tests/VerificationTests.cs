@@ -11,7 +11,7 @@ namespace ChallanTests
         private static Browser Open(out ChallanVerifyServer server)
         {
             string data = Path.GetTempFileName();
-            File.WriteAllText(data, "CUSTOMER|CUST0001\nCHALLAN|MUMA12345B|2024|0350218|150524|100|1000.00|00077|20240516|0021|200|94C\n");
+            File.WriteAllText(data, "CUSTOMER|CUST0001\nCHALLAN|MUMA12345B|2024|0350218|150524|100|1000.00|00077|20240516|0021|200|94C\nCHALLAN|MUMA12345B|2024|0350218|150524|300|1000.00|00078|20240516|0021|200|94Z\n");
             server = new ChallanVerifyServer(18091, data);
             server.Start();
             var page = new Browser(PageTests.Challans(1, 2, 1000, "2024-05-15"), PageTests.Form26, "ChallanVerificationStatus").Open();
@@ -37,6 +37,10 @@ namespace ChallanTests
                 page.Click("btnPANStatus", "txtTotalAmount", "1200");
                 Assert.Equal("Invalid Amount.  However CIN is valid [Check the Total Challan Amount]", page.Text("lblVerStatus"));
                 Assert.Equal("CIN is valid, but Total Amount is wrong", Browser.Sql("SELECT cin_status FROM challan"));
+
+                page.Click("btnPANStatus", "txtTotalAmount", "1000", "txtBankChallanNo", "300");
+                Assert.Equal("Valid Challan Information [BSR Code, Challan No.,Date and Amount]", page.Text("lblVerStatus"));
+                Assert.Equal("", page.Text("lblVerSection"));
 
                 page.Click("btnPANStatus", "txtBankChallanNo", "999");
                 Assert.Equal("Given CIN is invalid [Check BSR Code, Challan No. and/or Date]", page.Text("lblVerStatus"));

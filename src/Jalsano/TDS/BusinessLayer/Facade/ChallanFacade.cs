@@ -85,7 +85,8 @@ namespace Jalsano.TDS.BusinessLayer.Facade
 
         /// <summary>
         /// Saves a new challan with the next serial number of its branch, form and quarter, or
-        /// updates an existing one, with its audit entry when it has one. Returns the challan id.
+        /// updates an existing one, with its audit entry when it has one. Returns the challan id, or
+        /// 0 when the challan to update no longer exists.
         /// </summary>
         public int SaveChallan(Challan challan)
         {
@@ -203,9 +204,13 @@ namespace Jalsano.TDS.BusinessLayer.Facade
             int challanID = challan.ChallanID;
             if (challanID > 0)
             {
-                DataHelper.Execute(connection, "UPDATE challan SET section_id = @p0, income_tax = @p1, surcharge = @p2, education_cess = @p3, interest = @p4, penalty = @p5, others = @p6," +
+                // An update that finds no challan (deleted meanwhile) saves nothing.
+                if (DataHelper.Execute(connection, "UPDATE challan SET section_id = @p0, income_tax = @p1, surcharge = @p2, education_cess = @p3, interest = @p4, penalty = @p5, others = @p6," +
                     " fee = @p7, total_amount = @p8, minor_head = @p9, mode_of_payment = @p10, bank_challan_no = @p11, paid_date = @p12, cheque_no = @p13, cheque_date = @p14," +
-                    " drawn_on = @p15, transfer_voucher_no = @p16, tv_receipt_no = @p17, bank_id = @p18, is_company = @p19, is_nill_challan = @p20 WHERE challan_id = @p21", values);
+                    " drawn_on = @p15, transfer_voucher_no = @p16, tv_receipt_no = @p17, bank_id = @p18, is_company = @p19, is_nill_challan = @p20 WHERE challan_id = @p21", values) == 0)
+                {
+                    return 0;
+                }
             }
             else
             {
