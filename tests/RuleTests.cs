@@ -41,7 +41,9 @@ namespace ChallanTests
             var page = SaveNew("", "AuditTrail", "Reporting_RAddr_ErrRep_CDP_Reconcile", "SBJK");
             Assert.StartsWith("1|1|BR001^MUMA12345B^Head Office^Addition^", Browser.Sql("SELECT audit_type || '|' || trans_status || '|' || remarks FROM audit"));
             page.Click("btnEdit").Click("btnSave", "txtIncomeTax", "2000", "txtTotalAmount", "2000");
-            Assert.Equal("Modification^1", string.Join("^", Browser.Sql("SELECT remarks FROM audit ORDER BY audit_id DESC LIMIT 1").Split('^').Where((field, i) => i == 3 || i == 6)));
+            string[] remarks = Browser.Sql("SELECT remarks FROM audit ORDER BY audit_id DESC LIMIT 1").Split('^');
+            Assert.Equal("Modification", remarks[3]);
+            Assert.Equal("1", remarks[6]);
 
             page.Click("btnDelete");
             Assert.Equal("1", Browser.Sql("SELECT COUNT(*) FROM challan"));
