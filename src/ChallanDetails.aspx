@@ -1,4 +1,4 @@
-<%@ Page Language="C#" MasterPageFile="~/Site.master" AutoEventWireup="true" CodeBehind="challandetails.aspx.cs" Inherits="ChallanDetails" Title="Challan Details" %>
+<%@ Page Language="C#" MasterPageFile="~/Site.master" AutoEventWireup="true" CodeBehind="ChallanDetails.aspx.cs" Inherits="ChallanDetails" Title="Challan Details" %>
 <asp:Content ID="ContentChallan" ContentPlaceHolderID="MainContent" runat="server">
 <script type="text/javascript" src="ChallanDetails.js"></script>
 <asp:UpdatePanel ID="updatepanelChallan" runat="server" OnLoad="updatepanelChallan_Load">
