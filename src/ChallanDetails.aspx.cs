@@ -148,12 +148,12 @@ public partial class ChallanDetails : BasePage
                 IsAuditTrial = true;
             }
 
-            if (Session["IsChecker"] != null) //DPT Make Checker Maker code here
+            if (Session["IsChecker"] != null)
             {
                 hdnIsChecker.Value = Session["IsChecker"].ToString();
             }
             // In checker mode the navigation rows and the search panel are hidden.
-            if (hdnIsChecker.Value == "1") //DPT Make Checker Maker code here
+            if (hdnIsChecker.Value == "1")
             {
                 trnavtbl1.Visible = false;
                 trnavtbl2.Visible = false;
@@ -273,7 +273,7 @@ public partial class ChallanDetails : BasePage
             // lock state.
             hdnDeductorStatus.Value = new DeductorFacade().GetDeductorDetail(Common.ConvertToInt(SessionHelper.Current.SelectedBranchID), (int)_formType, _quarter).StatusID.ToString();// challlan detail lock/unlock feature added.
 
-            #region Form 27 vafey label changes
+            #region Form 27E label changes
 
             // Form 27E deals with tax collected rather than deducted, so the labels change and the
             // exception button is hidden.
@@ -324,8 +324,8 @@ public partial class ChallanDetails : BasePage
         {
 
             // On postback, client script names the action in __EventArgument.
-            string s = Request["__EventArgument"];
-            if (s == "Link Ded")
+            string eventArgument = Request["__EventArgument"];
+            if (eventArgument == "Link Ded")
             {
                 // "Link Ded" uses the part payments that were placed in session under
                 // SelectedItems before the postback.
@@ -333,20 +333,20 @@ public partial class ChallanDetails : BasePage
                 DedChalLinkConfirm(selectedItems);
             }
 
-            if (s == "Delete")
+            if (eventArgument == "Delete")
             {
                 // Delete and MakePayment are exclusive branches, but "Link Ded" is tested
                 // separately.
                 DeleteChallanDetail(true);
             }
-            else if (s == "MakePayment")
+            else if (eventArgument == "MakePayment")
             {
                 MakePayment();
             }
         }
 
 
-        #region Bo
+        #region Exception table
         // The exception table is shown only when _ChallanPayment is set and the licence has the
         // Exception feature.
         tblException.Visible = _ChallanPayment;
