@@ -36,7 +36,7 @@ public partial class ChallanDetails : BasePage
                          hdnIsSearchActive.Value == "0" ? 0.0 : Common.ConvertToDouble(txtSrchEduCessTo.Text),
                          hdnIsSearchActive.Value == "0" ? Common.DefaultDate : Common.ConvertToDateTime(txtSrchChallandateFrm.Text),
                          hdnIsSearchActive.Value == "0" ? Common.DefaultDate : Common.ConvertToDateTime(txtSrchChallandateTo.Text),
-                         hdnIsChecker.Value == "1" ? true : false);
+                         hdnIsChecker.Value == "1");
         UpdateStatus(1, count, 10);
         // The paging call applies the search filters only when hdnIsSearchActive is "1", while the
         // count above uses them whenever it is not "0". Keep both in step so the status bar and
@@ -175,7 +175,7 @@ public partial class ChallanDetails : BasePage
                         }
                     }
                 }
-                bool flag = false;
+                bool isSaved = false;
                 int result = 0;
                 // The test uses the displayed section text, so renaming the section item would
                 // bypass this deductor category check.
@@ -272,7 +272,7 @@ public partial class ChallanDetails : BasePage
                         objChallan.TVReceiptNo = "";
                     }
                 }
-                objChallan.IsCompany = rdlCompanies.Checked ? true : false;
+                objChallan.IsCompany = rdlCompanies.Checked;
                 objChallan.DateOfDebit = Common.DefaultDate;
                 objChallan.TransactionReferenceNumber = "";
 
@@ -363,9 +363,9 @@ public partial class ChallanDetails : BasePage
                             }
                             objChallanDeductionLink.DeductionLinks = objDeductionLinkCol;
 
-                            flag = new ChallanFacade().SaveChallan(objChallanDeductionLink);
+                            isSaved = new ChallanFacade().SaveChallan(objChallanDeductionLink);
 
-                            if (flag)
+                            if (isSaved)
                             {
                                 BasePage.ShowAlertMessage("Record Saved Sucessfully");
                             }
