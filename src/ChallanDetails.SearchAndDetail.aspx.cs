@@ -109,7 +109,6 @@ public partial class ChallanDetails : BasePage, System.Web.SessionState.IRequire
         selectedPageSize.Value = "10";
         selectedPageIndex.Value = "1";
         ClearSearch();
-        #region Issue #34322
         // The flag is set to "0" before the count and load, so both use the no-filter defaults
         // rather than the just-cleared fields.
         hdnIsSearchActive.Value = "0";
@@ -139,7 +138,6 @@ public partial class ChallanDetails : BasePage, System.Web.SessionState.IRequire
                             hdnIsSearchActive.Value == "1" ? Jalsano.Framework.Common.ConvertToDouble(txtSrchEduCessTo.Text) : 0,
                             hdnIsSearchActive.Value == "1" ? Jalsano.Framework.Common.ConvertToDateTime(txtSrchChallandateFrm.Text) : Jalsano.Framework.Common.DefaultDate,
                             hdnIsSearchActive.Value == "1" ? Jalsano.Framework.Common.ConvertToDateTime(txtSrchChallandateTo.Text) : Jalsano.Framework.Common.DefaultDate);
-        #endregion
         txtSrchITAmtFrm.Focus();
         hdnIsSearchParameterChanged.Value = "0";
     }
@@ -214,10 +212,10 @@ public partial class ChallanDetails : BasePage, System.Web.SessionState.IRequire
     {
         // An empty verification status from the challan is shown as "Not Verified".
         lblChallanStatus.Text = (hdnVerificationStatus.Value == string.Empty) ? "Not Verified" : hdnVerificationStatus.Value;
-        string[] QSSData = LoadQSSData("RSLCS");
+        string[] qssStatuses = LoadQSSData("RSLCS");
         // Only the first matching record's status is shown, followed by the QSS received date.
         // With no match the placeholder text stays, and btnGetQSS_Click tests for that exact text.
-        lblQSSStatus.Text = (QSSData.Length > 0) ? (QSSData[0] + " (As on " + hdnVerificationDate.Value + ")") : "< Click QSS to get status >";
+        lblQSSStatus.Text = (qssStatuses.Length > 0) ? (qssStatuses[0] + " (As on " + hdnVerificationDate.Value + ")") : "< Click QSS to get status >";
         // The client ShowQSSData script opens the status display after the labels have been filled
         // on the server.
         System.Web.UI.ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "", "ShowQSSData();", true);
@@ -226,7 +224,7 @@ public partial class ChallanDetails : BasePage, System.Web.SessionState.IRequire
     private string[] LoadQSSData(string parameter)
     {
         QSSData qss = new ReturnStatusFacade().GetQSSData(SessionHelper.Current.SelectedBranchID, (int)_formType, (int)_quarter, SessionHelper.Current.FinYear);
-        string[] ts = new string[] { };
+        string[] statuses = new string[] { };
         if (qss != null)
         {
             hdnIsDataFound.Value = "1";
@@ -241,11 +239,11 @@ public partial class ChallanDetails : BasePage, System.Web.SessionState.IRequire
                 // type, 3 the bank code, 4 the paid date, 5 the bank challan number and 14 the
                 // status returned. Every record must have at least six fields to be tested, and a
                 // date field that does not parse throws.
-                ts = challanRecord.Where(a => a.Split('^')[1] == "RSLCS" && a.Split('^')[3] == txtBankCode.Text && Convert.ToDateTime(a.Split('^')[4]) == Convert.ToDateTime(dateeditPaidDate.Text) && a.Split('^')[5] == txtBankChallanNo.Text).Select(a => a.Split('^')[14]).ToArray();
+                statuses = challanRecord.Where(a => a.Split('^')[1] == "RSLCS" && a.Split('^')[3] == txtBankCode.Text && Convert.ToDateTime(a.Split('^')[4]) == Convert.ToDateTime(dateeditPaidDate.Text) && a.Split('^')[5] == txtBankChallanNo.Text).Select(a => a.Split('^')[14]).ToArray();
             }
 
         }
-        return ts;
+        return statuses;
     }
 
     private void LoadChallanDetail(int challanID)
@@ -319,7 +317,7 @@ public partial class ChallanDetails : BasePage, System.Web.SessionState.IRequire
                 }
                 WriteToFile("LoadChallanDetail() = Step 3b");
             }
-            #region Bug#31614 - Implemented 4i Payment for Plant & Machinery Sec 194-I
+            #region 4IA / 4IB payment for Plant & Machinery (Sec 194-I)
             WriteToFile("LoadChallanDetail() = Step 4");
             cmbNatureOfPayment.SelectedIndex = cmbNatureOfPayment.Items.IndexOf(cmbNatureOfPayment.Items.FindByValue(challanDetail.SectionID.ToString()));
             // The hidden section ID is reset from the dropdown so both hold the same value after
@@ -372,7 +370,7 @@ public partial class ChallanDetails : BasePage, System.Web.SessionState.IRequire
                 {
                     btnFromDeduction.Enabled = false;
                     btnLinkDeduction.Enabled = false;
-                    btnApprove.Text = challanDetail.ChallanAudit.TransStatus == 4 ? "Delete" : "Approve";
+                    btnApprove.Text = challanDetail.ChallanAudit.TransStatus == (int)TransStatus.TobeDeleted ? "Delete" : "Approve";
                 }
             }
             ddlMinorHead.SelectedIndex = ddlMinorHead.Items.IndexOf(ddlMinorHead.Items.FindByValue(challanDetail.MinorHead.ToString()));
@@ -423,13 +421,12 @@ public partial class ChallanDetails : BasePage, System.Web.SessionState.IRequire
             }
             return;
         }
-        bool hasLocked = false;
         bool isTobeDeletedState = false;
 
         // LockUnlock returning false is what allows deletion here. A true result sends the user to
         // the "quarter has Locked" alert and nothing is deleted.
-        hasLocked = new ChallanFacade().LockUnlock(SessionHelper.Current.SelectedBranchID, (int)_formType, (int)_quarter) == false ? true : false;
-        if (hasLocked)
+        bool isUnlocked = !new ChallanFacade().LockUnlock(SessionHelper.Current.SelectedBranchID, (int)_formType, (int)_quarter);
+        if (isUnlocked)
         {
             Audit saveAudit = null;
             // A challan ID of -1 means nothing is selected, so no audit, lock check or delete
