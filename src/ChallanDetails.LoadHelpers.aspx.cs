@@ -30,28 +30,24 @@ public partial class ChallanDetails : BasePage
     private void IsDeductorAvailable()
     {
         bool IsDeductor = false;
-        ChallanFacade challan = new ChallanFacade();
-        List<Deductor> Deductor = null;
-        Deductor = challan.IsDeductorAvailable(SessionHelper.Current.SelectedBranchID);
+        List<Deductor> deductors = new ChallanFacade().IsDeductorAvailable(SessionHelper.Current.SelectedBranchID);
         // An empty list sends the user to the deductor page; Response.Redirect ends the response
         // by default, so code after it does not run for that request.
-        if (Deductor.Count == 0)
+        if (deductors.Count == 0)
         {
             Response.Redirect("~/Deductor/Deductor.aspx");
         }
         else
         {
 
-            foreach (Deductor D in Deductor)
+            foreach (Deductor deductor in deductors)
             {
-                // Both sides are cast through int to short so the deductor's quarter is compared
-                // by number, not by enum type.
-                if ((short)(int)(D.Quarter) == (short)(int)(_quarter))
+                if (deductor.Quarter == _quarter)
                 {
                     IsDeductor = true;
                     // A StatusID of 1 keeps every payment mode; any other status leads
                     // LoadModeOfPayment to remove the entry at index 2.
-                    if (D.StatusID == 1)
+                    if (deductor.StatusID == 1)
                     {
                         LoadModeOfPayment(true);
                     }
@@ -76,8 +72,7 @@ public partial class ChallanDetails : BasePage
     {
         // The WriteToFile calls trace progress so a failing step can be found in the log.
         WriteToFile("=== START LoadTaxSection() ====");
-        ChallanFacade facadeobj = new ChallanFacade();
-        List<TaxSections> taxsections = new List<TaxSections>();
+        List<TaxSections> taxsections;
         WriteToFile("Before GetDeductorDetail()");
         int deductorTypeId = new DeductorFacade().GetDeductorDetail(SessionHelper.Current.SelectedBranchID, (int)_formType, _quarter).DeductorTypeID;
         WriteToFile("After GetDeductorDetail()");
@@ -89,7 +84,7 @@ public partial class ChallanDetails : BasePage
         // For financial years up to 2012, section 25 is hidden along with 23 and 24; from 2013 on
         // only 23 and 24 are hidden. Each RemoveAt removes only the first match, so a duplicated
         // section id would leave one copy in the list.
-        if (Convert.ToInt32(SessionHelper.Current.FinYear.ConvertToInt()) <= 2012)
+        if (SessionHelper.Current.FinYear.ConvertToInt() <= 2012)
         {
             if (taxsections.FindIndex(item => item.SectionId == 25) > -1)
             {
@@ -228,7 +223,6 @@ public partial class ChallanDetails : BasePage
         // The quarter is read again from the encrypted query string after the lists are bound, so
         // the filtering above used the earlier value of _quarter. An unknown quarter string leaves
         // _quarter unchanged.
-        string strFormType = Decrypt_Query_String_Master(Request.QueryString["Form"]);
         string strQuarter = Decrypt_Query_String_Master(Request.QueryString["Quarter"]);
         WriteToFile("LoadTaxSection() = Step 12");
         switch (strQuarter)
@@ -269,9 +263,8 @@ public partial class ChallanDetails : BasePage
     private void LoadChallanPaged(int pageIndex, int pageSize, int sectionID, int modeofPayment, double ITFrom, double ITTo, double surchargeFrom, double surchargeTo, double eduCessfrm, double eduCessTo, DateTime challandateFrm, DateTime challandateTo)
     {
 
-        List<Challan> challans = new List<Challan>();
         // The last argument is true only when hdnIsChecker holds exactly "1".
-        challans = new ChallanFacade().GetChallansDetail(pageIndex, pageSize, SessionHelper.Current.SelectedBranchID, (int)(short)(int)_formType, (short)(int)_quarter, sectionID, modeofPayment, ITFrom, ITTo, surchargeFrom, surchargeTo, eduCessfrm, eduCessTo, challandateFrm, challandateTo, hdnIsChecker.Value == "1" ? true : false);
+        List<Challan> challans = new ChallanFacade().GetChallansDetail(pageIndex, pageSize, SessionHelper.Current.SelectedBranchID, (int)_formType, (int)_quarter, sectionID, modeofPayment, ITFrom, ITTo, surchargeFrom, surchargeTo, eduCessfrm, eduCessTo, challandateFrm, challandateTo, hdnIsChecker.Value == "1");
         var tempchallans = (from challan in challans
                             select new
                             {
@@ -490,7 +483,7 @@ public partial class ChallanDetails : BasePage
             // Values "1", "2" and "3" each have their own layout, and the final branch, for any
             // other value, matches "2" except that it keeps the receipt number text. Grey
             // (#E5E5E5) marks the fields in use for the selected mode.
-            if (cmbModeOfPayment.SelectedValue.ToString() == "2")
+            if (cmbModeOfPayment.SelectedValue == "2")
             {
                 this.lblChallan.Text = "Challan No.";
                 this.lblChallanDate.Text = "Challan Date";
@@ -504,7 +497,7 @@ public partial class ChallanDetails : BasePage
                 this.txtTVReceiptNo.Text = "";
                 this.txtTVReceiptNo.BackColor = System.Drawing.Color.FromName("White");
             }
-            else if (cmbModeOfPayment.SelectedValue.ToString() == "1")
+            else if (cmbModeOfPayment.SelectedValue == "1")
             {
                 this.lblChallan.Text = "Challan No.";
                 this.lblChallanDate.Text = "Challan Date";
@@ -516,7 +509,7 @@ public partial class ChallanDetails : BasePage
                 this.txtBankCode.BackColor = System.Drawing.Color.FromName("#E5E5E5");
                 this.txtTVReceiptNo.BackColor = System.Drawing.Color.FromName("White");
             }
-            else if (cmbModeOfPayment.SelectedValue.ToString() == "3")
+            else if (cmbModeOfPayment.SelectedValue == "3")
             {
                 this.lblChallan.Text = "Voucher No";
                 this.lblChallanDate.Text = "Voucher Date";
