@@ -26,7 +26,6 @@ public partial class ChallanDetails : BasePage
         // session's financial year. Otherwise the form is allowed.
         if (Jalsano.ApplicationHelper.Current.License.Features[SessionHelper.Current.FinancialYear].AccessControls[Jalsano.WebLicense.Access.Challan])
         {
-            _userLicences = new UserRoles();
             _userLicences = new UserRolesFacade().GetLicences(SessionHelper.Current.AuthenticationService.AuthenticatedUser.UserID);
             // The user's licences are loaded only on this path and kept in _userLicences.
             switch (_formType.ToString().ToUpper())
@@ -172,7 +171,6 @@ public partial class ChallanDetails : BasePage
         if (partPayment.Count > 0)
         {
 
-            //Start-Deduction Link Section-SB
             DeductionAmount fromLinkedChallan = new DeductionFacade().GetSelectedDeductionAmount(partPayment, SessionHelper.Current.SelectedBranchID, (int)_formType, hdnisSB.Value == "True");
             // "-1" means the selected deductions belong to different sections. The totals are
             // cleared and the method returns early, so hdnIsCalculate is left unset.
@@ -266,7 +264,6 @@ public partial class ChallanDetails : BasePage
             this.hdnIsSectionSame.Value = "0";
             this.hdnISDeducteeCodeSame.Value = "0";
         }
-        //End-Deduction Link Section-SB
 
        hdnIsCalculate.Value="True";          
     }
@@ -332,8 +329,6 @@ public partial class ChallanDetails : BasePage
             {
                 if (LinkChallanDeduction(challanID))
                 {
-                    int selectedPageIndex = Convert.ToInt32(this.selectedPageIndex.Value);
-                    int selectedPageSize = Convert.ToInt32(this.selectedPageSize.Value);
                     // Search filters are applied only while the search panel is active. Otherwise
                     // -1, 0.0 and the default date are passed in their place.
                     LoadChallanPaged(
@@ -440,10 +435,9 @@ public partial class ChallanDetails : BasePage
 
     private void LoadUnLinkDeductionsOnSectionID(int sectionID, int currentPageIndex = 1)
     {
-        int recordCount = 0, pageSizeTemp;
-        pageSizeTemp = Convert.ToInt32(this.selectedPopupPageSize.Value);
-        List<BaseDeduction> deductionList = null;
-        deductionList = new DeductionFacade().GetUnlinkedDeductions(SessionHelper.Current.SelectedBranchID, (int)_formType
+        int recordCount;
+        int pageSize = Convert.ToInt32(this.selectedPopupPageSize.Value);
+        List<BaseDeduction> deductionList = new DeductionFacade().GetUnlinkedDeductions(SessionHelper.Current.SelectedBranchID, (int)_formType
             , sectionID,
             (txtUnLinkDeductionName.Text != "") ? txtUnLinkDeductionName.Text : "",
             (cmbUnLinkDeductionQuarter.SelectedIndex > -1) ? Convert.ToInt32(cmbUnLinkDeductionQuarter.SelectedItem.Value) : -1,
@@ -457,16 +451,16 @@ public partial class ChallanDetails : BasePage
         {
             // Each row carries the total match count across all pages, so the first row is enough
             // to size the pager. An empty page means zero records.
-            recordCount = Convert.ToInt32(deductionList[0].RecordCount);
+            recordCount = deductionList[0].RecordCount;
         }
         else
         {
             recordCount = 0;
         }
-        UpdatePopUpStatus(currentPageIndex, recordCount, pageSizeTemp);
+        UpdatePopUpStatus(currentPageIndex, recordCount, pageSize);
         // Last page number is the record count divided by the page size, rounded up. For example,
         // 23 records at 10 per page gives (23 - 3) / 10 + 1 = 3, and 0 records gives 0.
-        hdnlastPageIndexPopUp.Value = (((recordCount - (recordCount % pageSizeTemp)) / pageSizeTemp) + ((recordCount % pageSizeTemp) > 0 ? 1 : 0)).ToString();
+        hdnlastPageIndexPopUp.Value = (((recordCount - (recordCount % pageSize)) / pageSize) + ((recordCount % pageSize) > 0 ? 1 : 0)).ToString();
 
         // A default deduction date is shown as blank, and other dates are shown as dd/MM/yyyy.
         rptrUnlinkedDeduction.DataSource = from deduction in deductionList
@@ -618,10 +612,10 @@ public partial class ChallanDetails : BasePage
         {
             // Changing the page size takes the size from the combo text and keeps the typed page
             // number, clamped to the last page.
-            this.selectedPopupPageSize.Value = Convert.ToString(cmbPopUpGoTo.Text);
-            int tempPageSize = Convert.ToInt32(this.selectedPopupPageSize.Value);
+            this.selectedPopupPageSize.Value = cmbPopUpGoTo.Text;
+            int pageSize = Convert.ToInt32(this.selectedPopupPageSize.Value);
             int recordCount = GetUnlinkedDeductionCount((cmbUnLinkDeductionSection.SelectedIndex > -1) ? Convert.ToInt32(cmbUnLinkDeductionSection.SelectedItem.Value) : -1);
-            int lastPageIndex = ((recordCount - (recordCount % tempPageSize)) / tempPageSize) + ((recordCount % tempPageSize) > 0 ? 1 : 0);
+            int lastPageIndex = ((recordCount - (recordCount % pageSize)) / pageSize) + ((recordCount % pageSize) > 0 ? 1 : 0);
 
             int tempSelectedPageIndex;
             // The last page index is worked out again for the new page size.
@@ -641,7 +635,6 @@ public partial class ChallanDetails : BasePage
     protected void txtPopUpGoToPage_TextChanged(object sender, EventArgs e)
     {
         UpdateSession();
-        int tempPopUpPageSize = Convert.ToInt32(this.selectedPopupPageSize.Value);
         int gotoPopupPageIndex;
         if (int.TryParse(this.txtPopUpGoToPage.Text, out gotoPopupPageIndex))
         {
