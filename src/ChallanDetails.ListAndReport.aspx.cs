@@ -117,7 +117,7 @@ public partial class ChallanDetails : BasePage
             {
                 for (var i = 0; i < rptrUnlinkedDeduction.Items.Count; i++)
                 {
-                    var c = ((System.Web.UI.WebControls.CheckBox)rptrUnlinkedDeduction.Items[i].FindControl("chkSelect"));
+                    var chkSelect = ((System.Web.UI.WebControls.CheckBox)rptrUnlinkedDeduction.Items[i].FindControl("chkSelect"));
 
                     var lblDeductionID = ((System.Web.UI.WebControls.Label)rptrUnlinkedDeduction.Items[i].FindControl("lblDeductionID"));
                     var lblPartPaymentID = ((System.Web.UI.WebControls.Label)rptrUnlinkedDeduction.Items[i].FindControl("lblPartPaymentID"));
@@ -140,7 +140,7 @@ public partial class ChallanDetails : BasePage
 
                     // This updates the selection for the rows on the current repeater page only.
                     // Entries from other pages stay in the session list untouched.
-                    if (c.Checked)
+                    if (chkSelect.Checked)
                     {
                         if (index == -1)
                         {
@@ -182,7 +182,7 @@ public partial class ChallanDetails : BasePage
         {
             for (var i = 0; i < rptrUnlinkedDeduction.Items.Count; i++)
             {
-                var c = ((System.Web.UI.WebControls.CheckBox)rptrUnlinkedDeduction.Items[i].FindControl("chkSelect"));
+                var chkSelect = ((System.Web.UI.WebControls.CheckBox)rptrUnlinkedDeduction.Items[i].FindControl("chkSelect"));
 
                 var lblDeductionID = ((System.Web.UI.WebControls.Label)rptrUnlinkedDeduction.Items[i].FindControl("lblDeductionID"));
                 var lblPartPaymentID = ((System.Web.UI.WebControls.Label)rptrUnlinkedDeduction.Items[i].FindControl("lblPartPaymentID"));
@@ -203,7 +203,7 @@ public partial class ChallanDetails : BasePage
                 // state binding gave them.
                 if (index != -1)
                 {
-                    c.Checked = true;
+                    chkSelect.Checked = true;
                 }
             }
         }
@@ -292,48 +292,48 @@ public partial class ChallanDetails : BasePage
 
             #region Disable Delete Button for eReturn Generated and add confirmation on delete button click
 
-            System.Web.UI.WebControls.LinkButton dButton = e.Item.FindControl("btnDelete") as System.Web.UI.WebControls.LinkButton;
+            System.Web.UI.WebControls.LinkButton deleteButton = e.Item.FindControl("btnDelete") as System.Web.UI.WebControls.LinkButton;
 
             // Once an e-return is generated, the delete link is disabled no matter what access the
             // user has.
             if (hdnIsEReturnGenerated.Value == "Y")
             {
-                dButton.Enabled = false;
+                deleteButton.Enabled = false;
             }
             else
             {
-                bool ShowMessage = false;
-                // Form types not listed here leave ShowMessage false, so no confirmation is
+                bool hasDeleteAccess = false;
+                // Form types not listed here leave hasDeleteAccess false, so no confirmation is
                 // attached.
                 switch (formType)
                 {
                     case "Form24":
                         {
-                            ShowMessage = CheckAccessForControl("F24QCha", "Delete");
+                            hasDeleteAccess = CheckAccessForControl("F24QCha", "Delete");
                             break;
                         }
                     case "Form26":
                         {
-                            ShowMessage = CheckAccessForControl("F26QCha", "Delete");
+                            hasDeleteAccess = CheckAccessForControl("F26QCha", "Delete");
                             break;
                         }
                     case "Form27":
                         {
-                            ShowMessage = CheckAccessForControl("F27QCha", "Delete");
+                            hasDeleteAccess = CheckAccessForControl("F27QCha", "Delete");
                             break;
                         }
                     case "Form27E":
                         {
-                            ShowMessage = CheckAccessForControl("F27EQCha", "Delete");
+                            hasDeleteAccess = CheckAccessForControl("F27EQCha", "Delete");
                             break;
                         }
                 }
 
-                if (ShowMessage)
+                if (hasDeleteAccess)
                 {
                     // The confirmation script is attached only when delete access exists. The
                     // block below disables the link otherwise.
-                    dButton.Attributes.Add("onclick", "return OnDelete()");
+                    deleteButton.Attributes.Add("onclick", "return OnDelete()");
                 }
             }
 
@@ -406,9 +406,6 @@ public partial class ChallanDetails : BasePage
     {
         var pageSize = Convert.ToInt32(selectedPageSize.Value);
         var totalRowCount = GetChallanCount();
-
-        ////Determine number of pages
-        var pages = (((totalRowCount - (totalRowCount % pageSize)) / pageSize) + ((totalRowCount % pageSize) > 0 ? 1 : 0));
 
         // This is the target page, one before the stored index.
         var currentPageIndex = Convert.ToInt32(selectedPageIndex.Value) - 1;
@@ -499,7 +496,7 @@ public partial class ChallanDetails : BasePage
 
         // The page size comes from the combo, so the stored size is replaced before the count is
         // taken.
-        selectedPageSize.Value = Convert.ToString(cmbGoTo.Text);
+        selectedPageSize.Value = cmbGoTo.Text;
         var pageSize = Convert.ToInt32(selectedPageSize.Value);
        
 
@@ -556,7 +553,6 @@ public partial class ChallanDetails : BasePage
         if (currentPageIndex > pages)
         {
             currentPageIndex = pages;
-            pages = currentPageIndex;
         }
 
         selectedPageIndex.Value = currentPageIndex.ToString();
@@ -715,8 +711,8 @@ public partial class ChallanDetails : BasePage
         {
             // One random value is used to encrypt every query parameter of this request, so the
             // viewer gets values that all match.
-            var sRandomValue = new SecureRandom();
-            var nRandom = sRandomValue.RandomValue(0, 9999);
+            var secureRandom = new SecureRandom();
+            var nRandom = secureRandom.RandomValue(0, 9999);
             var sRandomString = nRandom.ToString();
 
             // The print flag is sent as "1" or "0" under the CDate parameter.
