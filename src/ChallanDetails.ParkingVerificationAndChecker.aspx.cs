@@ -1,4 +1,4 @@
- using System;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
@@ -88,16 +88,14 @@ public partial class ChallanDetails : BasePage
 
     private void MakePayment()
     {
-        DeductorFacade _deductorFacade = new DeductorFacade();
-        Deductor _deductor = new Deductor();
-        _deductor = _deductorFacade.GetDeductorDetail((SessionHelper.Current.SelectedBranchID), ((int)_formType), (_quarter));
+        Deductor _deductor = new DeductorFacade().GetDeductorDetail(SessionHelper.Current.SelectedBranchID, (int)_formType, _quarter);
 
         if (_deductor.TAN.ToUpper() != "TANAPPLIED")
         {
             if (_formType == FormType.IT)
             {
-                TextImportFacade _challanFacade = new TextImportFacade();
-                if (_challanFacade.SaveChallaninSqlBranchWise(Common.ConvertToInt(ddlMonth.SelectedValue), Common.ConvertToInt(SessionHelper.Current.FinYear), Common.ConvertToInt(SessionHelper.Current.SelectedBranchID), ddlFormType.SelectedItem.ToString()))
+                TextImportFacade _textImportFacade = new TextImportFacade();
+                if (_textImportFacade.SaveChallaninSqlBranchWise(Common.ConvertToInt(ddlMonth.SelectedValue), Common.ConvertToInt(SessionHelper.Current.FinYear), Common.ConvertToInt(SessionHelper.Current.SelectedBranchID), ddlFormType.SelectedItem.ToString()))
                 {
                     BasePage.ShowAlertMessage("Challan Created Sucessfully for Matched Records");
                     txtAccountNo.Text = "";
@@ -107,8 +105,8 @@ public partial class ChallanDetails : BasePage
             }
             else
             {
-                TextImportFacade _challanFacade = new TextImportFacade();
-                if (_challanFacade.SaveChallaninSqlBranchWise(Common.ConvertToInt(ddlMonth.SelectedValue), Common.ConvertToInt(SessionHelper.Current.FinYear), Common.ConvertToInt(SessionHelper.Current.SelectedBranchID), lblFormType.Text))
+                TextImportFacade _textImportFacade = new TextImportFacade();
+                if (_textImportFacade.SaveChallaninSqlBranchWise(Common.ConvertToInt(ddlMonth.SelectedValue), Common.ConvertToInt(SessionHelper.Current.FinYear), Common.ConvertToInt(SessionHelper.Current.SelectedBranchID), lblFormType.Text))
                 {
                     BasePage.ShowAlertMessage("Challan Created Sucessfully for Matched Records");
                     txtAccountNo.Text = "";
@@ -159,8 +157,8 @@ public partial class ChallanDetails : BasePage
 
                 if (result.Length > 0)
                 {
-                    List<string> _lst = new List<string> { "Directorate of Income Tax", "Cannot find server", "No page to display", "Navigation Canceled", "HTTP 404 Not Found", "404: Page cannot be displayed." };
-                    if (_lst.Any(item => item.ToUpper().Equals(result)))
+                    List<string> _serverErrorPages = new List<string> { "Directorate of Income Tax", "Cannot find server", "No page to display", "Navigation Canceled", "HTTP 404 Not Found", "404: Page cannot be displayed." };
+                    if (_serverErrorPages.Any(item => item.ToUpper().Equals(result)))
                     {
                         ShowAlertMessage("Cannot find Server\\nEither internet connection is slow or server is not responding.\\nPlease try again later.");
                         return;
@@ -347,38 +345,38 @@ public partial class ChallanDetails : BasePage
         }
     }
 
-    private string GetTransactionStatus(int transStaus)
+    private string GetTransactionStatus(int transStatus)
     {
         string _TransStatus = string.Empty;
 
-        switch (transStaus)
+        switch (transStatus)
         {
-            case 1:
+            case (int)TransactionStatus.Create:
                 {
                     _TransStatus = TransactionStatus.Create.ToString();
                     break;
                 }
-            case 2:
+            case (int)TransactionStatus.ModificationApprove:
                 {
                     _TransStatus = TransactionStatus.ModificationApprove.ToString();
                     break;
                 }
-            case 3:
+            case (int)TransactionStatus.Reject:
                 {
                     _TransStatus = TransactionStatus.Reject.ToString();
                     break;
                 }
-            case 4:
+            case (int)TransactionStatus.Delete:
                 {
                     _TransStatus = TransactionStatus.Delete.ToString();
                     break;
                 }
-            case 5:
+            case (int)TransactionStatus.Deleted:
                 {
                     _TransStatus = TransactionStatus.Deleted.ToString();
                     break;
                 }
-            case 6:
+            case (int)TransactionStatus.Modification:
                 {
                     _TransStatus = TransactionStatus.Modification.ToString();
                     break;
@@ -394,7 +392,7 @@ public partial class ChallanDetails : BasePage
     {
         btnCheckAmountAvailable.Visible = false;
 
-        CompanyBranch _loCompanyBranch = null;
+        CompanyBranch _companyBranch = null;
         Challan _challan = null;
 
 
@@ -412,10 +410,10 @@ public partial class ChallanDetails : BasePage
 
         if (btnApprove.Text == "Delete")
         {
-            _loCompanyBranch = new CompanyFacade().GetCompanyBranch(SessionHelper.Current.SelectedBranchID);
+            _companyBranch = new CompanyFacade().GetCompanyBranch(SessionHelper.Current.SelectedBranchID);
             _challan = new ChallanFacade().GetChallanDetail(Common.ConvertToInt(hdnChallanID.Value));
 
-            _auditRemarks = _loCompanyBranch.Code + "^" + SessionHelper.Current.TAN + "^" + _loCompanyBranch.ParentBranchName + "^" + "Deletion" + "^" + _audit.AuditDate.ToString("dd/MM/yyyy") + "^" + SessionHelper.Current.AuthenticationService.AuthenticatedUser.UserName + "^"
+            _auditRemarks = _companyBranch.Code + "^" + SessionHelper.Current.TAN + "^" + _companyBranch.ParentBranchName + "^" + "Deletion" + "^" + _audit.AuditDate.ToString("dd/MM/yyyy") + "^" + SessionHelper.Current.AuthenticationService.AuthenticatedUser.UserName + "^"
                 + _challan.ChallanSerialNo.ToString() + "^" + _challan.FormType + "^" + _challan.SectionName + "^" + "Deleted" + "^" + _challan.IncomeTax + "^" + "Deleted" + "^"
                 + _challan.Surcharge + "^" + "Deleted" + "^" + _challan.TotalChallanAmount + "^" + "Deleted" + "^";
         }
@@ -446,14 +444,13 @@ public partial class ChallanDetails : BasePage
     {
         btnCheckAmountAvailable.Visible = false;
 
-        CompanyBranch _loCompanyBranch = null;
+        CompanyBranch _companyBranch = null;
         Challan _challan = null;
 
 
         string _auditRemarks = string.Empty;
 
-        Challan _challanDetails = new Challan();
-        _challanDetails = new ChallanFacade().GetChallanDetail(Convert.ToInt32(hdnChallanID.Value));
+        Challan _challanDetails = new ChallanFacade().GetChallanDetail(Convert.ToInt32(hdnChallanID.Value));
         _challanDetails.ChallanID = Convert.ToInt32(hdnChallanID.Value);
         Audit _audit = new Audit();
         _audit.AuditDate = DateTime.Now;
@@ -463,10 +460,10 @@ public partial class ChallanDetails : BasePage
         if (hdnTransStatus.Value == "4")
         {
 
-            _loCompanyBranch = new CompanyFacade().GetCompanyBranch(SessionHelper.Current.SelectedBranchID);
+            _companyBranch = new CompanyFacade().GetCompanyBranch(SessionHelper.Current.SelectedBranchID);
             _challan = new ChallanFacade().GetChallanDetail(Common.ConvertToInt(hdnChallanID.Value));
 
-            _auditRemarks = _loCompanyBranch.Code + "^" + SessionHelper.Current.TAN + "^" + _loCompanyBranch.ParentBranchName + "^" + "Deletion" + "^" + _audit.AuditDate.ToString("dd/MM/yyyy") + "^" + SessionHelper.Current.AuthenticationService.AuthenticatedUser.UserName + "^"
+            _auditRemarks = _companyBranch.Code + "^" + SessionHelper.Current.TAN + "^" + _companyBranch.ParentBranchName + "^" + "Deletion" + "^" + _audit.AuditDate.ToString("dd/MM/yyyy") + "^" + SessionHelper.Current.AuthenticationService.AuthenticatedUser.UserName + "^"
                 + _challan.ChallanSerialNo.ToString() + "^" + _challan.FormType + "^" + _challan.SectionName + "^" + "Deletion" + "^" + _challan.IncomeTax + "^" + "Deletion" + "^"
                 + _challan.Surcharge + "^" + "Deletion" + "^" + _challan.TotalChallanAmount + "^" + "Deletion" + "^";
         }
@@ -503,9 +500,9 @@ public partial class ChallanDetails : BasePage
             var objChallanView = new ChallanFacade().GetChallanTotalAvailableAmount(Common.ConvertToInt(hdnChallanID.Value));
             if (objChallanView != null)
             {
-                var varChallanAmount = objChallanView.IncomeTax + objChallanView.Surcharge + objChallanView.EducationCess;
+                var challanAmount = objChallanView.IncomeTax + objChallanView.Surcharge + objChallanView.EducationCess;
                 double deductionTotalAmt = objChallanView.TotalDedAmount;
-                double remainingAmount = Math.Round((varChallanAmount - deductionTotalAmt),2);
+                double remainingAmount = Math.Round((challanAmount - deductionTotalAmt),2);
 
                 lblAvalAmount.Text = ((remainingAmount == 0)
                                         ? "Amount available to link : NIL"
