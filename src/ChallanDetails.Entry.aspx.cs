@@ -215,7 +215,7 @@ public partial class ChallanDetails : BasePage
 
                 objChallan.SectionID = Convert.ToInt32(cmbNatureOfPayment.SelectedItem.Value);
 
-                if (Convert.ToInt16(cmbModeOfPayment.SelectedItem.Value) == 1)
+                if (Convert.ToInt16(cmbModeOfPayment.SelectedItem.Value) == (int)ModeOfPayment.OTC)
                 {
                     objChallan.ModeOfPayment = ModeOfPayment.OTC;
                     objChallan.BankChallanNumber = txtBankChallanNo.Text;
@@ -231,7 +231,7 @@ public partial class ChallanDetails : BasePage
                     objChallan.LastBankID = Convert.ToInt32(hdnBankID.Value);
                     objChallan.TVReceiptNo = "";
                 }
-                else if (Convert.ToInt16(cmbModeOfPayment.SelectedItem.Value) == 2)
+                else if (Convert.ToInt16(cmbModeOfPayment.SelectedItem.Value) == (int)ModeOfPayment.SBT)
                 {
                     objChallan.ModeOfPayment = ModeOfPayment.SBT;
                     objChallan.BankChallanNumber = txtBankChallanNo.Text;
@@ -247,7 +247,7 @@ public partial class ChallanDetails : BasePage
                     objChallan.LastBankID = Convert.ToInt32(hdnBankID.Value);
                     objChallan.TVReceiptNo = "";
                 }
-                else if (Convert.ToInt16(cmbModeOfPayment.SelectedItem.Value) == 3)
+                else if (Convert.ToInt16(cmbModeOfPayment.SelectedItem.Value) == (int)ModeOfPayment.BT)
                 {
                     objChallan.ModeOfPayment = ModeOfPayment.BT;
                     objChallan.TransferVoucherNumber = txtBankChallanNo.Text;
