@@ -345,7 +345,7 @@ public partial class ChallanDetails : BasePage, System.Web.SessionState.IRequire
             txtTVReceiptNo.Text = (challanDetail.TVReceiptNo);
             // IsLinked is compared as the string "True". Nature of payment stays editable for any
             // other value.
-            cmbNatureOfPayment.Enabled = (challanDetail.IsLinked.Equals("True") ? false : true);
+            cmbNatureOfPayment.Enabled = !challanDetail.IsLinked.Equals("True");
             /* To set CompanyType */
             rdlCompanies.Checked = challanDetail.IsCompany;
             rdlNonCompanies.Checked = !challanDetail.IsCompany;
