@@ -109,10 +109,6 @@ public partial class ChallanDetails : BasePage
             // The session list must already exist. A null entry makes FindIndex throw.
             var itemsSelected = (List<PartPayment>)Session["SelectedItems"];
 
-
-            var partPayment = new PartPayment();
-            var index = 0;
-
             if (rptrUnlinkedDeduction.Items.Count > 0)
             {
                 for (var i = 0; i < rptrUnlinkedDeduction.Items.Count; i++)
@@ -125,7 +121,7 @@ public partial class ChallanDetails : BasePage
 
                     // A row is identified by the triple of deduction, part payment and quarter.
                     // Any label other than Quarter1 to Quarter3 is treated as quarter 4.
-                    partPayment = new PartPayment
+                    var partPayment = new PartPayment
                     {
                         DeductionID = Common.ConvertToInt(lblDeductionID.Text),
                         PartPaymentID = Common.ConvertToInt(lblPartPaymentID.Text),
@@ -134,7 +130,7 @@ public partial class ChallanDetails : BasePage
 
                     // Search before changing the list, so checking a row twice adds no duplicate
                     // and unchecking removes only the matching entry.
-                    index = itemsSelected.FindIndex(item => item.DeductionID == partPayment.DeductionID
+                    var index = itemsSelected.FindIndex(item => item.DeductionID == partPayment.DeductionID
                                                             && item.PartPaymentID == partPayment.PartPaymentID
                                                             && item.Quarter == partPayment.Quarter);
 
@@ -172,10 +168,6 @@ public partial class ChallanDetails : BasePage
     {
         var itemsSelected = (List<PartPayment>)Session["SelectedItems"];
 
-
-        var partPayment = new PartPayment();
-        var index = 0;
-
         // An empty selection skips the loop, which also avoids touching the list when nothing was
         // kept.
         if (itemsSelected.Count > 0 && rptrUnlinkedDeduction.Items.Count > 0)
@@ -188,14 +180,14 @@ public partial class ChallanDetails : BasePage
                 var lblPartPaymentID = ((System.Web.UI.WebControls.Label)rptrUnlinkedDeduction.Items[i].FindControl("lblPartPaymentID"));
                 var lblQuarter = ((System.Web.UI.WebControls.Label)rptrUnlinkedDeduction.Items[i].FindControl("lblQuarter"));
 
-                partPayment = new PartPayment
+                var partPayment = new PartPayment
                 {
                     DeductionID = Common.ConvertToInt(lblDeductionID.Text),
                     PartPaymentID = Common.ConvertToInt(lblPartPaymentID.Text),
                     Quarter = lblQuarter.Text == "Quarter1" ? 1 : lblQuarter.Text == "Quarter2" ? 2 : lblQuarter.Text == "Quarter3" ? 3 : 4
                 };
 
-                index = itemsSelected.FindIndex(item => item.DeductionID == partPayment.DeductionID
+                var index = itemsSelected.FindIndex(item => item.DeductionID == partPayment.DeductionID
                                                         && item.PartPaymentID == partPayment.PartPaymentID
                                                         && item.Quarter == partPayment.Quarter);
 
