@@ -26,6 +26,7 @@ public partial class ChallanDetails : BasePage
         // session's financial year. Otherwise the form is allowed.
         if (Jalsano.ApplicationHelper.Current.License.Features[SessionHelper.Current.FinancialYear].AccessControls[Jalsano.WebLicense.Access.Challan])
         {
+            _userLicences = new UserRoles();
             _userLicences = new UserRolesFacade().GetLicences(SessionHelper.Current.AuthenticationService.AuthenticatedUser.UserID);
             // The user's licences are loaded only on this path and kept in _userLicences.
             switch (_formType.ToString().ToUpper())
